@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace LandaLix
+{
+	public partial class App : System.Windows.Application
+	{
+	}
+}

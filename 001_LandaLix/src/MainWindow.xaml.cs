@@ -1,0 +1,880 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO.Ports;
+using System.Net.Sockets;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Markup;
+using System.ComponentModel;
+using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
+using System.Collections;
+
+using Microsoft.Win32;
+
+using LandaLix.Models;
+using System.Windows.Interop;
+
+namespace LandaLix
+{
+    public partial class SchedulesDialog : Window, INotifyPropertyChanged
+    {
+        #region INotifyPropertyChanged Members
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        public void NotifyPropertyChanged(String propertyName = "")
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        #endregion // INotifyPropertyChanged Members
+
+        public SchedulesDialog() : base()
+        {
+            InitializeComponent();
+
+            // Both ends default to today at the current hour and minute. Dates hold midnight only,
+            // and the time is kept in the separate hour and minute fields.
+            BeginDate = EndDate = DateTime.Now.Date;
+            BeginHours = EndHours = DateTime.Now.Hour;
+            BeginMinutes = EndMinutes = DateTime.Now.Minute;
+
+            this.DataContext = this;
+        }
+
+        /// <summary>
+        /// Call this before the dialog is used, because Tasks stays null until then. Each task gets
+        /// SelectTask as its click handler so clicking an item loads it into the editor.
+        /// </summary>
+        public void SetTasks(IEnumerable<TaskModel> tasks, IEnumerable<LayoutModel> layouts)
+        {
+            Layouts = new List<LayoutModel>(layouts);
+            Tasks = new ObservableCollection<TaskModel>(tasks);
+            foreach (var item in Tasks)
+            {
+                item.TaskClickHandler = SelectTask;
+            }
+        }
+
+        /// <summary>
+        /// Every task's IsSelected is rewritten, so at most the tasks named name stay selected.
+        /// With duplicate names, the last match becomes SelectedTask and fills the editor fields.
+        /// </summary>
+        public void SelectTask(string name)
+        {
+            foreach (var item in Tasks)
+            {
+                item.IsSelected = item.TaskName == name;
+                if (item.IsSelected)
+                {
+                    SelectedTask = item;
+                    TaskName = SelectedTask.TaskName;
+                    LayoutName = SelectedTask.LayoutName;
+                    // If no layout has this name, SelectedLayout becomes null. Its setter then
+                    // clears LayoutName only when SelectedLayout was not already null; otherwise
+                    // the task's name set just above is kept.
+                    SelectedLayout = Layouts.Where(p => p.Name == SelectedTask.LayoutName).FirstOrDefault();
+                    BeginDate = SelectedTask.BeginTime.Date;
+                    BeginHours = SelectedTask.BeginTime.Hour;
+                    BeginMinutes = SelectedTask.BeginTime.Minute;
+                    EndDate = SelectedTask.EndTime.Date;
+                    EndHours = SelectedTask.EndTime.Hour;
+                    EndMinutes = SelectedTask.EndTime.Minute;
+                }
+            }
+        }
+
+        public string TaskName
+        {
+            get => taskName;
+            set
+            {
+                if (taskName != value)
+                {
+                    taskName = value;
+                    NotifyPropertyChanged("TaskName");
+                }
+            }
+        }
+        public string LayoutName
+        {
+            get => layoutName;
+            set
+            {
+                if (layoutName != value)
+                {
+                    layoutName = value;
+                    NotifyPropertyChanged("LayoutName");
+                }
+            }
+        }
+
+        public DateTime BeginDate
+        {
+            get => beginDate;
+            set
+            {
+                if (beginDate != value)
+                {
+                    beginDate = value;
+                    NotifyPropertyChanged("BeginDate");
+                }
+            }
+        }
+        public int BeginHours
+        {
+            get => beginHours;
+            set
+            {
+                if (beginHours != value)
+                {
+                    beginHours = value;
+                    NotifyPropertyChanged("BeginHours");
+                }
+            }
+        }
+        public int BeginMinutes
+        {
+            get => beginMinutes;
+            set
+            {
+                if (beginMinutes != value)
+                {
+                    beginMinutes = value;
+                    NotifyPropertyChanged("BeginMinutes");
+                }
+            }
+        }
+        public DateTime EndDate
+        {
+            get => endDate;
+            set
+            {
+                if (endDate != value)
+                {
+                    endDate = value;
+                    NotifyPropertyChanged("EndDate");
+                }
+            }
+        }
+        public int EndHours
+        {
+            get => endHours;
+            set
+            {
+                if (endHours != value)
+                {
+                    endHours = value;
+                    NotifyPropertyChanged("EndHours");
+                }
+            }
+        }
+        public int EndMinutes
+        {
+            get => endMinutes;
+            set
+            {
+                if (endMinutes != value)
+                {
+                    endMinutes = value;
+                    NotifyPropertyChanged("EndMinutes");
+                }
+            }
+        }
+
+        public List<LayoutModel> Layouts
+        {
+            get => layouts;
+            set
+            {
+                if (layouts != value)
+                {
+                    layouts = value;
+                    NotifyPropertyChanged("Layouts");
+                }
+            }
+        }
+        public LayoutModel SelectedLayout
+        {
+            get => selectedLayout;
+            set
+            {
+                if (selectedLayout != value)
+                {
+                    selectedLayout = value;
+                    NotifyPropertyChanged("SelectedLayout");
+
+                    if (SelectedLayout != null)
+                    {
+                        LayoutName = SelectedLayout.Name;
+                    }
+                    else
+                    {
+                        LayoutName = String.Empty;
+                    }
+                }
+            }
+        }
+        public ObservableCollection<TaskModel> Tasks
+        {
+            get => task;
+            set
+            {
+                if (task != value)
+                {
+                    task = value;
+                    NotifyPropertyChanged("Tasks");
+                }
+            }
+        }
+        public TaskModel SelectedTask { get; private set; }
+
+        /// <summary>
+        /// Callers read this after the window closes. It becomes true only through OK; any other
+        /// way of closing leaves it false.
+        /// </summary>
+        public bool ModalResult { get; private set; } = false;
+
+        /// <summary>
+        /// Checks run in order and stop at the first failure, which is shown in a warning box. With
+        /// save set, the duplicate-name check is skipped so an edited task can keep its own name.
+        /// </summary>
+        private bool IsDataCorrect(bool save = false)
+        {
+            if (String.IsNullOrEmpty(TaskName))
+            {
+                MessageBox.Show("Task name can not be empty!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                TaskNameBox.Focus();
+                return false;
+            }
+
+            if (Tasks.Where(p => p.TaskName == TaskName).Count() > 0 && !save)
+            {
+                MessageBox.Show("This name already exists!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                TaskNameBox.Focus();
+                TaskNameBox.SelectAll();
+                return false;
+            }
+
+            if (String.IsNullOrEmpty(LayoutName))
+            {
+                MessageBox.Show("Layout is not selected!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+
+            // Start hours and minutes are read from the box text, not from BeginHours and
+            // BeginMinutes; this check rejects only non-numbers and negatives.
+            int hours = -1, minutes = -1;
+            if (!Int32.TryParse(BeginHoursBox.Text, out hours) || hours < 0)
+            {
+                MessageBox.Show("Start hours are empty or incorrect", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+            if (!Int32.TryParse(BeginMinutesBox.Text, out minutes) || minutes < 0)
+            {
+                MessageBox.Show("Start minutes are empty or incorrect", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+
+            if (EndDate < BeginDate)
+            {
+                MessageBox.Show("End date can not be less than begin date", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+            
+            return true;
+        }
+
+        public void OnAddTaskClick(object sender, RoutedEventArgs e)
+        {
+            if (!IsDataCorrect())
+            {
+                return;
+            }
+
+            // Seconds are always zero. For example, BeginHours 9 and BeginMinutes 30 give 09:30:00
+            // on BeginDate.
+            var task = new TaskModel(TaskName, layoutName,
+                new DateTime(BeginDate.Year, BeginDate.Month, BeginDate.Day, BeginHours, BeginMinutes, 0),
+                new DateTime(EndDate.Year, EndDate.Month, EndDate.Day, EndHours, EndMinutes, 0));
+
+            task.TaskClickHandler = SelectTask;
+
+            Tasks.Add(task);
+
+            // Re-selecting by name marks the new task and clears IsSelected on all the others.
+            SelectTask(TaskName);
+        }
+        public void OnSaveTaskClick(object sender, RoutedEventArgs e)
+        {
+            // The confirmation comes before validation, so a user who answers No is never shown
+            // validation warnings.
+            if (SelectedTask != null && MessageBox.Show("Do you really want to change settings of selected task?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+            {
+                if (!IsDataCorrect(true))
+                {
+                    return;
+                }
+
+                SelectedTask.TaskName = TaskName;
+                SelectedTask.LayoutName = LayoutName;
+                SelectedTask.BeginTime = new DateTime(BeginDate.Year, BeginDate.Month, BeginDate.Day, BeginHours, BeginMinutes, 0);
+                SelectedTask.EndTime = new DateTime(EndDate.Year, EndDate.Month, EndDate.Day, EndHours, EndMinutes, 0);
+            }
+        }
+        public void OnDeleteTaskClick(object sender, RoutedEventArgs e)
+        {
+            if (SelectedTask != null && MessageBox.Show("Do you really want to delete selected task?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+            {
+                // Only the name and times are reset; the dates and layout keep their last values.
+                Tasks.Remove(SelectedTask);
+                SelectedTask = null;
+                TaskName = String.Empty;
+                BeginHours = BeginMinutes = EndHours = EndMinutes = 0;
+            }
+        }
+
+        public void OnFirstTaskClick(object sender, RoutedEventArgs e)
+        {
+            if (SelectedTask != null)
+            {
+                // This swaps the selected task with the first one rather than moving it. For [A,
+                // B, C] with C selected, the result is [C, B, A]. The index is read before either
+                // write.
+                var task = Tasks[Tasks.IndexOf(SelectedTask)];
+                Tasks[Tasks.IndexOf(SelectedTask)] = Tasks.First();
+                Tasks[0] = task;
+            }
+        }
+        public void OnUpTaskClick(object sender, RoutedEventArgs e)
+        {
+            if (SelectedTask != null)
+            {
+                var idx = Tasks.IndexOf(SelectedTask);
+                // Setting through the indexer raises a Replace change on the ObservableCollection,
+                // so bound lists redraw in the new order.
+                if (idx > 0)
+                {
+                    var task = Tasks[idx];
+                    Tasks[idx] = Tasks[idx - 1];
+                    Tasks[idx - 1] = task;
+                }
+            }
+        }
+        public void OnDownTaskClick(object sender, RoutedEventArgs e)
+        {
+            if (SelectedTask != null)
+            {
+                var idx = Tasks.IndexOf(SelectedTask);
+                if (idx < Tasks.Count - 1)
+                {
+                    var task = Tasks[idx];
+                    Tasks[idx] = Tasks[idx + 1];
+                    Tasks[idx + 1] = task;
+                }
+            }
+        }
+        public void OnLastTaskClick(object sender, RoutedEventArgs e)
+        {
+            if (SelectedTask != null)
+            {
+                // This swaps the selected task with the last one. For [A, B, C] with A selected,
+                // the result is [C, B, A].
+                var task = Tasks[Tasks.IndexOf(SelectedTask)];
+                Tasks[Tasks.IndexOf(SelectedTask)] = Tasks.Last();
+                Tasks[Tasks.Count - 1] = task;
+            }
+        }
+
+        public void OnOkClick(object sender, RoutedEventArgs e)
+        {
+            ModalResult = true;
+            Close();
+        }
+
+        public void OnMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                DragMove();
+            }
+        }
+
+        String taskName;
+        String layoutName;
+        DateTime beginDate;
+        int beginHours;
+        int beginMinutes;
+        DateTime endDate;
+        int endHours;
+        int endMinutes;
+        List<LayoutModel> layouts;
+        LayoutModel selectedLayout;
+        ObservableCollection<TaskModel> task;
+    }
+
+    /// <summary>
+    /// Formats with DateTime.ToString() in the current thread culture; the culture argument is not
+    /// used. This converter is one-way only.
+    /// </summary>
+    public class DateTimeConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // The value must be a boxed DateTime, or the cast throws.
+            return ((DateTime)value).ToString();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    public partial class SettingsDialog : Window, INotifyPropertyChanged
+    {
+        #region INotifyPropertyChanged Members
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// CallerMemberName supplies the name only when the caller omits it; the setters here pass
+        /// their names explicitly.
+        /// </summary>
+        public void NotifyPropertyChanged([CallerMemberName] String propertyName = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        #endregion // INotifyPropertyChanged Members
+
+        public SettingsDialog(String desiredSerialPortName, int desiredSerialPortRate, string desiredNetIP, int desiredNetPort) : base()
+        {
+            InitializeComponent();
+
+            try
+            {
+                // Any exception in this block is swallowed, so the network values may stay unset.
+                SerialPortNames = SerialPort.GetPortNames().ToList();
+
+                SelectedNetIP = desiredNetIP;
+                SelectedNetPort = desiredNetPort;
+            }
+            catch (Exception)
+            {
+            }
+
+            // This must come before SelectColor, which walks ColorsManager.WallColors. First()
+            // throws if that list is empty.
+            ColorsManager = new WallColorsManager();
+            SelectColor(ColorsManager.WallColors.First());
+
+            this.DataContext = this;
+
+            // Rates are filled only when at least one serial port exists. A missing or unknown
+            // desired port falls back to the first port found.
+            if (SerialPortNames.Count > 0)
+            {
+                if (String.IsNullOrEmpty(desiredSerialPortName))
+                {
+                    SelectedPortName = SerialPortNames.First();
+                }
+                else
+                {
+                    if (SerialPortNames.Contains(desiredSerialPortName))
+                    {
+                        SelectedPortName = desiredSerialPortName;
+                    }
+                    else
+                    {
+                        SelectedPortName = SerialPortNames.First();
+                    }
+                }
+
+                // This comes after the port is chosen, so the desired rate is the last one
+                // applied. OnSerialPortNamesSelectionChanged calls UpdateRates() and would reset
+                // the rate to 115200.
+                UpdateRates(desiredSerialPortRate);
+            }
+        }
+
+        static int[] SerialBaudRates = new int[] { 9600, 14400, 19200, 38400, 57600, 115200, 128000 };
+
+        public String ConnectionName
+        {
+            get => connectionName;
+            set
+            {
+                if (connectionName != value)
+                {
+                    connectionName = value;
+                    NotifyPropertyChanged("ConnectionName");
+                }
+            }
+        }
+
+        public List<String> SerialPortNames
+        {
+            get => serialPortNames;
+            set
+            {
+                if (serialPortNames != value)
+                {
+                    serialPortNames = value;
+                    NotifyPropertyChanged("SerialPortNames");
+                }
+            }
+        }
+        public String SelectedPortName
+        {
+            get => selectedPortName;
+            set
+            {
+                if (selectedPortName != value)
+                {
+                    selectedPortName = value;
+                    NotifyPropertyChanged("SelectedPortName");
+                }
+            }
+        }
+        public List<int> SerialPortRates
+        {
+            get => serialPortRates;
+            set
+            {
+                if (serialPortRates != value)
+                {
+                    serialPortRates = value;
+                    NotifyPropertyChanged("SerialPortRates");
+                }
+            }
+        }
+        public int SelectedPortRate
+        {
+            get => selectedPortRate;
+            set
+            {
+                if (selectedPortRate != value)
+                {
+                    selectedPortRate = value;
+                    NotifyPropertyChanged("SelectedPortRate");
+                }
+            }
+        }
+
+        public string SelectedNetIP
+        {
+            get => selectedNetIP;
+            set
+            {
+                if (selectedNetIP != value)
+                {
+                    selectedNetIP = value;
+                    NotifyPropertyChanged("SelectedNetIP");
+                }
+            }
+        }
+
+        public int SelectedNetPort
+        {
+            get => selectedNetPort;
+            set
+            {
+                if (selectedNetPort != value)
+                {
+                    selectedNetPort = value;
+                    NotifyPropertyChanged("SelectedNetPort");
+                }
+            }
+        }
+
+        public bool IsSerialConnectionEnabled
+        {
+            get => isSerialConnectionEnabled;
+            set
+            {
+                if (isSerialConnectionEnabled != value)
+                {
+                    isSerialConnectionEnabled = value;
+                    NotifyPropertyChanged("IsSerialConnectionEnabled");
+                }
+            }
+        }
+
+        bool isNetworkConnectionEnabled = true;
+        public bool IsNetworkConnectionEnabled
+        {
+            get => isNetworkConnectionEnabled;
+            set
+            {
+                if (isNetworkConnectionEnabled != value)
+                {
+                    isNetworkConnectionEnabled = value;
+                    NotifyPropertyChanged("IsNetworkConnectionEnabled");
+                }
+            }
+        }
+
+        public WallColorModel SelectedColor
+        {
+            get => selectedColor;
+            set
+            {
+                if (selectedColor != value)
+                {
+                    selectedColor = value;
+                    NotifyPropertyChanged("SelectedColor");
+                }
+            }
+        }
+
+        public WallColorsManager ColorsManager { get; private set; } = null;
+
+        /// <summary>
+        /// With no argument, the rate resets to SerialPortRates[5], which is 115200. A requested
+        /// rate that is not in the list falls back to the first entry, 9600. The list is a fresh
+        /// copy, so SerialBaudRates itself is never changed.
+        /// </summary>
+        void UpdateRates(int desiredSerialPortRate = -1)
+        {
+            try
+            {
+                SerialPortRates = new List<int>(SerialBaudRates);
+                if (desiredSerialPortRate < 0)
+                {
+                    SelectedPortRate = SerialPortRates[5];
+                }
+                else
+                {
+                    if (SerialPortRates.Contains(desiredSerialPortRate))
+                    {
+                        SelectedPortRate = desiredSerialPortRate;
+                    }
+                    else
+                    {
+                        SelectedPortRate = SerialPortRates.First();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public bool ModalResult { get; private set; } = false;
+
+        /// <summary>
+        /// The two connection flags are kept mutually exclusive. Network is the default, because
+        /// isNetworkConnectionEnabled starts as true.
+        /// </summary>
+        public void SerialConnectionCheck(object sender, RoutedEventArgs e)
+        {
+            IsSerialConnectionEnabled = true;
+            IsNetworkConnectionEnabled = false;
+        }
+        public void NetworkConnectionCheck(object sender, RoutedEventArgs e)
+        {
+            IsSerialConnectionEnabled = false;
+            IsNetworkConnectionEnabled = true;
+        }
+
+        public void OnSerialPortNamesSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            UpdateRates();
+        }
+
+        public void OnServiceClick(object sender, RoutedEventArgs e)
+        {
+        }
+
+        public void OnGotFocus(object sender, RoutedEventArgs e)
+        {
+            // This handler must only be attached to TextBoxes, because the direct cast throws for
+            // any other sender.
+            TextBox box = (TextBox)sender;
+            box.SelectAll();
+        }
+
+        public void OnOkClick(object sender, RoutedEventArgs e)
+        {
+            ModalResult = true;
+            Close();
+        }
+
+        public void OnCancelClick(object sender, RoutedEventArgs e)
+        {
+            ModalResult = false;
+            Close();
+        }
+
+        public void OnMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                DragMove();
+            }
+        }
+
+        /// <summary>
+        /// SelectedColor is cleared first, so it stays null unless an item equal to colorModel is
+        /// found. With null, the items' IsSelected flags are left as they were.
+        /// </summary>
+        void SelectColor(WallColorModel colorModel)
+        {
+            SelectedColor = null;
+            if (colorModel != null)
+            {
+                foreach (var item in ColorsManager.WallColors)
+                {
+                    item.IsSelected = item == colorModel;
+                    if (item.IsSelected){
+                        SelectedColor = item;
+                    }
+                }
+            }
+        }
+
+        public void OnColorMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            // The sender must be a FrameworkElement whose DataContext is a WallColorModel, or the
+            // cast throws.
+            WallColorModel model = (WallColorModel)(sender as FrameworkElement).DataContext;
+            SelectColor(model);
+        }
+
+        String connectionName;
+        List<String> serialPortNames;
+        String selectedPortName;
+        List<int> serialPortRates;
+        int selectedPortRate;
+
+        String selectedNetIP;
+        Int32 selectedNetPort;
+        bool isSerialConnectionEnabled;
+
+        WallColorModel selectedColor;
+    }
+
+    public partial class UserEnterDialog : Window, INotifyPropertyChanged
+    {
+        #region INotifyPropertyChanged Members
+        public event PropertyChangedEventHandler PropertyChanged;
+        public void NotifyPropertyChanged(String propertyName = "")
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+        #endregion // INotifyPropertyChanged Members
+
+        public UserEnterDialog(IEnumerable<UserData> users) : base()
+        {
+            InitializeComponent();
+
+            Users = new List<UserModel>();
+            foreach (var item in users)
+            {
+                // Users are copied into UserModel objects, so changes here do not reach the
+                // UserData items passed in.
+                Users.Add(new UserModel(item.Name, item.Passsword));
+            }
+
+            this.DataContext = this;
+        }
+
+        public String UserName
+        {
+            get => userName;
+            set
+            {
+                if (userName != value)
+                {
+                    userName = value;
+                    NotifyPropertyChanged("UserName");
+                }
+            }
+        }
+        public String UserPassword { get; set; }
+        public List<UserModel> Users {
+            get => users;
+            set
+            {
+                if (users != value)
+                {
+                    users = value;
+                    NotifyPropertyChanged("Users");
+                }
+            }
+        }
+
+        public UserModel SelectedUser {
+            get => selectedUser;
+            set
+            {
+                if (selectedUser != value)
+                {
+                    selectedUser = value;
+                    NotifyPropertyChanged("SelectedUser");
+                }
+            }
+        }
+
+        public bool ModalResult { get; private set; } = false;
+
+        public void OnGotFocus(object sender, RoutedEventArgs e)
+        {
+            // This handler accepts both TextBox and PasswordBox senders and ignores any other
+            // control.
+            if (sender is TextBox)
+            {
+                (sender as TextBox).SelectAll();
+            }
+            else if (sender is PasswordBox)
+            {
+                (sender as PasswordBox).SelectAll();
+            }
+        }
+
+        public void OnOkClick(object sender, RoutedEventArgs e)
+        {
+            // The password is copied only on OK, because PasswordBox.Password cannot be data-bound
+            // in WPF. After Cancel, UserPassword keeps its earlier value.
+            UserPassword = UserPasswordBox.Password;
+            ModalResult = true;
+            Close();
+        }
+
+        public void OnCancelClick(object sender, RoutedEventArgs e)
+        {
+            ModalResult = false;
+            Close();
+        }
+        public void OnMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                DragMove();
+            }
+        }
+
+        public void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            // On load, the first user is preselected and its name is copied once into UserName.
+            if (Users != null && Users.Count > 0)
+            {
+                SelectedUser = Users.First();
+                UserName = SelectedUser.UserName;
+            }
+        }
+
+        String userName;
+        List<UserModel> users;
+        UserModel selectedUser;
+    }
+}
