@@ -42,10 +42,6 @@ namespace LandaLixService
 		}
 
 		[OperationBehavior]
-		[WebGet(
-			BodyStyle = WebMessageBodyStyle.Bare,
-			ResponseFormat = WebMessageFormat.Xml,
-			UriTemplate = "GetWallSettings/clientId={clientId}")]
 		public XmlElement GetWallSettings(string clientId)
 		{
 			try
@@ -61,10 +57,6 @@ namespace LandaLixService
 		}
 
 		[OperationBehavior]
-		[WebGet(
-			BodyStyle = WebMessageBodyStyle.Bare,
-			ResponseFormat = WebMessageFormat.Xml,
-            UriTemplate = "GetAllLayers/clientId={clientId}")]
 		public XmlElement GetAllLayers(string clientId)
 		{
 			try

@@ -14,7 +14,7 @@ namespace LandaLixService
 			try
 			{
 				// Endpoints and bindings come from the application's configuration.
-				ServiceHost serviceHost = new ServiceHost(typeof(LandaLixService.LandaLixService));
+				ServiceHost serviceHost = new ServiceHost(typeof(global::LandaLixService.LandaLixService));
 				serviceHost.Open();
 				// Hosting lasts until a line is entered on the console.
 				Console.ReadLine();
