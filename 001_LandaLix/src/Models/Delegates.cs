@@ -21,4 +21,10 @@ namespace LandaLix.Models
     /// Only the menu item's string id is passed, not the field.
     /// </summary>
     public delegate void MenuItemClickDelegate(string id);
+
+    public delegate void InputClickDelegate(InputModel input);
+
+    public delegate void EditFieldSizePositionDelegate(FieldModel field, int maxWidth, int maxHeight);
+
+    public delegate void SendCommandDelegate(byte[] command);
 }

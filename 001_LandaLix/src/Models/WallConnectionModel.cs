@@ -132,6 +132,7 @@ namespace LandaLix.Models
             WallModel.CBDInputIndex = WallData.CBDInputIndex;
             RouteCommandHandlers();
             ConnectToNet();
+            ConnectToCom();
         }
 
         public WallConnectionModel(Size wallSize, double viewWidth, double viewHeight, int inputsCount, int columnsCount, int rowsCount, int cbdCardIndex, int cbdInputIndex, string name, string netAddress, int netPort, string comName, int comRate)
@@ -144,6 +145,7 @@ namespace LandaLix.Models
             WallModel.CBDInputIndex = WallData.CBDInputIndex;
             RouteCommandHandlers();
             ConnectToNet();
+            ConnectToCom();
         }
 
         // create wall model
