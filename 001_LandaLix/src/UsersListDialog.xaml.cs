@@ -284,6 +284,10 @@ namespace LandaLix
 				UserPasswordBox.Password = string.Empty;
 			}
 		}
+		public void OnUserMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			((sender as FrameworkElement).DataContext as UserModel).OnMouseLeftButtonDown(sender, e);
+		}
 		public void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // DragMove throws InvalidOperationException unless the left button is down.
