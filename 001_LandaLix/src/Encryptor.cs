@@ -13,7 +13,7 @@ namespace LandaLix
             get { return Encoding.UTF8.GetString(passArray); }
         }
         
-        private const string initVector = "NorteRia_MXWall";
+        private const string initVector = "NorteRia_MXWall_";
         
         private const int keysize = 256;
         

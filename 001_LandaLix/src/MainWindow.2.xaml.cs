@@ -28,7 +28,7 @@ namespace LandaLix
     private int activeWallIndex;
     private WallConnectionModel activeWallConnection;
     private ResolutionModel activeResolution;
-    private ObservableCollection<LayoutModel> layouts;
+    private ObservableCollection<LayoutModel> layouts = new ObservableCollection<LayoutModel>();
     private LayoutModel selectedLayout;
     private string layoutName;
     private BackgroundWorker schedulerWorker;
@@ -243,8 +243,8 @@ namespace LandaLix
         this.MainMenu.AddItem("Scheduler", "SCHEDULER", "Manage schedule", "008.png", false, new MenuItemClickDelegate(this.SetSchedules));
         this.WallsCollection = new WallCollectionModel();
         this.WallsCollection.ConnectionClosed = new Action(this.ConnectionClosedHandler);
-        this.LoadTasks();
         this.RestoreConnections();
+        this.LoadTasks();
         this.StartScheduler();
       }
       else
@@ -300,6 +300,7 @@ namespace LandaLix
           layout.LayoutClickHandler = new MenuItemClickDelegate(this.SelectLayout);
           layout.LayoutDoubleClickHandler = new MenuItemClickDelegate(this.ApplyLayoutManually);
         }
+        wallConnectionModel.Dispose();
         this.SetConnection(wallConnectionModel);
       }
     }
@@ -428,7 +429,7 @@ namespace LandaLix
       if (connectionByNetAddress != null)
       {
         this.ActiveWallConnection = connectionByNetAddress;
-        this.ActiveWallIndex = this.WallsCollection.Items.IndexOf(this.ActiveWallConnection);
+        this.ActiveWallIndex = this.WallsCollection.ActiveItems.IndexOf(this.ActiveWallConnection);
       }
       else
       {
@@ -473,7 +474,7 @@ namespace LandaLix
           {
             Size screenResolution = new Size(Configurator.ConfigurationData.ScreenWidth, Configurator.ConfigurationData.ScreenHeight);
             string name = string.IsNullOrEmpty(settingsDialog.ConnectionName) ? settingsDialog.SelectedNetIP : settingsDialog.ConnectionName;
-            this.ActiveWallConnection = this.WallsCollection.AddWallConnection(screenResolution, this.WallsTabControl.ActualWidth - 160.0, this.WallsTabControl.ActualHeight, Configurator.ConfigurationData.DefaultInputsCount, Configurator.ConfigurationData.DefaultColumnsCount, Configurator.ConfigurationData.DefaultRowsCount, -1, -1, name, settingsDialog.SelectedNetIP, settingsDialog.SelectedNetPort, settingsDialog.SelectedPortName, settingsDialog.SelectedPortRate);
+            this.ActiveWallConnection = this.WallsCollection.AddWallConnection(screenResolution, this.WallsTabControl.ActualWidth - 160.0, this.WallsTabControl.ActualHeight, Configurator.ConfigurationData.DefaultInputsCount, Configurator.ConfigurationData.DefaultColumnsCount, Configurator.ConfigurationData.DefaultRowsCount, -1, -1, name, settingsDialog.SelectedNetIP, settingsDialog.SelectedNetPort, settingsDialog.IsSerialConnectionEnabled ? settingsDialog.SelectedPortName : null, settingsDialog.SelectedPortRate);
             this.ActiveWallConnection.SetEditFieldSizePositionHandler(new EditFieldSizePositionDelegate(this.EditFieldSizePosition));
             this.ActiveWallConnection.IsActive = true;
             this.ActiveWallConnection.WallColor = settingsDialog.SelectedColor.WallBrush;
@@ -624,6 +625,8 @@ namespace LandaLix
 
     public void OnClosing(object sender, CancelEventArgs e)
     {
+      if (this.schedulerWorker == null)
+        return;
       this.schedulerWorker.CancelAsync();
       foreach (WallConnectionModel activeItem in this.WallsCollection.ActiveItems)
         activeItem.Dispose();
@@ -639,8 +642,15 @@ namespace LandaLix
           break;
         }
       }
+      this.SaveLayouts(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Configurator.ConfigurationData.LayoutsFileName));
       Configurator.SaveConfiguration(Configurator.ConfigFileName);
     }
+
+    public void OnMenuItemMouseLeftButtonDown(object sender, MouseButtonEventArgs e) => ((sender as FrameworkElement).DataContext as MenuItemModel).OnMouseLeftButtonDown(sender, e);
+
+    public void OnVideoInputMouseLeftButtonDown(object sender, MouseButtonEventArgs e) => ((sender as FrameworkElement).DataContext as InputModel).OnMouseLeftButtonDown(sender, e);
+
+    public void OnLayoutMouseLeftButtonDown(object sender, MouseButtonEventArgs e) => ((sender as FrameworkElement).DataContext as LayoutModel).OnMouseLeftButtonDown(sender, e);
 
     public void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
@@ -786,6 +796,7 @@ namespace LandaLix
     {
       if (this.SelectedLayout == null || System.Windows.MessageBox.Show("Do you really want to delete selected layout?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
         return;
+      this.ActiveWallConnection.WallData.Layouts.Remove(this.SelectedLayout);
       this.Layouts.Remove(this.SelectedLayout);
       this.SelectedLayout = (LayoutModel) null;
       this.LayoutName = string.Empty;

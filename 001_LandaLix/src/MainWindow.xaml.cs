@@ -12,6 +12,7 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Collections;
+using System.Diagnostics;
 
 using Microsoft.Win32;
 
@@ -392,6 +393,11 @@ namespace LandaLix
             }
         }
 
+        public void OnTaskMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ((sender as FrameworkElement).DataContext as TaskModel).OnMouseLeftButtonDown(sender, e);
+        }
+
         public void OnOkClick(object sender, RoutedEventArgs e)
         {
             ModalResult = true;
@@ -688,8 +694,23 @@ namespace LandaLix
             UpdateRates();
         }
 
+        /// <summary>
+        /// Starts the service program at ServicePath, unless a process named ServiceProcessName
+        /// is already running.
+        /// </summary>
         public void OnServiceClick(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                if (Process.GetProcessesByName(Configurator.ConfigurationData.ServiceProcessName).Length == 0)
+                {
+                    Process.Start(Configurator.ConfigurationData.ServicePath);
+                }
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(exception.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         public void OnGotFocus(object sender, RoutedEventArgs e)

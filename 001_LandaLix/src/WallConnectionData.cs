@@ -31,7 +31,7 @@ namespace LandaLix
 
 	    public WallConnectionData()
 	    {
-	        
+	        this.Layouts = new List<LayoutModel>();
 	    }
 
 	    public WallConnectionData(WallConnectionData wallData)
