@@ -96,6 +96,23 @@ namespace LandaLix.Tests
         }
 
         [Fact]
+        public void ADropOnAnOverlayGoesToTheBlockUnderItOrNowhere()
+        {
+            WallGridModel overlayWall = NewWallWithOverlay(sent);
+            var overlay = (OverlayFieldModel)overlayWall.Outputs[1];
+            overlayWall.SelectField(null);
+            sent.Clear();
+
+            overlayWall.DropVideoInput(new Point(460, 260), new InputModel(9, "HDMI-9"));
+            Assert.Empty(sent);
+
+            overlayWall.DropVideoInput(new Point(460, 300), new InputModel(9, "HDMI-9"));
+            Assert.Equal(9, overlay.InnerFields[0].VideoInputIndex);
+            Assert.True(overlay.IsSelected);
+            Assert.Equal(new[] { "04-01-01-01-00-00-00-00-03-C0-02-12", "06-01-01-09" }, sent);
+        }
+
+        [Fact]
         public void AMoveAcrossTwoDisplaysClosesTheOutputItNowOverlaps()
         {
             wall.DropVideoInput(new Point(10, 10), new InputModel(1, "HDMI-1"));
