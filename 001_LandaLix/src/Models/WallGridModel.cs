@@ -152,10 +152,7 @@ namespace LandaLix.Models
                 NotifyPropertyChanged("VideoInputIndex");
                 FieldModel field = Outputs.FirstOrDefault(item => item.IsSelected && item is SimpleFieldModel);
                 if (field != null)
-                {
-                    field.VideoInputIndex = value;
-                    SendCommand(GetLinearSwitchCommandForField(field, value, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
-                }
+                    SwitchField(field, value);
             }
         }
 
@@ -288,8 +285,7 @@ namespace LandaLix.Models
             }
             else if (target != null)
             {
-                target.VideoInputIndex = input.Id;
-                SendCommand(GetLinearSwitchCommandForField(target, input.Id, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
+                SwitchField(target, input.Id);
             }
             else
             {
@@ -329,9 +325,7 @@ namespace LandaLix.Models
                 .Select(item => item.Number).ToList();
             foreach (FieldModel output in Outputs.Where(item => item != field && item.IsOverlappedBy(field)).ToList())
                 CloseField(output);
-            List<byte> deactivationCommand;
-            SendCommand(GetLinearOutputCommandForField(field, out deactivationCommand, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
-            SendCommand(GetLinearSwitchCommandForField(field, field.VideoInputIndex, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
+            SendFieldOnWall(field);
         }
 
         // maximize: the whole wall; restore: the field's normal rectangle
@@ -413,9 +407,7 @@ namespace LandaLix.Models
             SendCommand(GetClearAllCommandForWall(ColumnsCount, RowsCount));
             foreach (FieldModel output in Outputs)
             {
-                List<byte> deactivationCommand;
-                SendCommand(GetLinearOutputCommandForField(output, out deactivationCommand, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
-                SendCommand(GetLinearSwitchCommandForField(output, output.VideoInputIndex, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
+                SendFieldOnWall(output);
                 OverlayFieldModel overlay = output as OverlayFieldModel;
                 if (overlay != null)
                 {
@@ -522,6 +514,21 @@ namespace LandaLix.Models
         {
             if (EditFieldSizePositionHandler != null)
                 EditFieldSizePositionHandler(field, WallWidth, WallHeight);
+        }
+
+        // the output's displays show it and take its input
+        private void SendFieldOnWall(FieldModel field)
+        {
+            List<byte> deactivationCommand;
+            SendCommand(GetLinearOutputCommandForField(field, out deactivationCommand, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
+            SendCommand(GetLinearSwitchCommandForField(field, field.VideoInputIndex, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
+        }
+
+        // the output's displays take another input
+        private void SwitchField(FieldModel field, int videoInputIndex)
+        {
+            field.VideoInputIndex = videoInputIndex;
+            SendCommand(GetLinearSwitchCommandForField(field, videoInputIndex, ColumnsCount, DeviceResolution.Width, DeviceResolution.Height));
         }
 
         private void PlaceField(FieldModel field, Int32Rect rect)
