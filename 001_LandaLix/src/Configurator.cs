@@ -43,6 +43,11 @@ namespace LandaLix
 		public int DefaultNetPort { get; set; }
 		
 		public string LayoutsFileName { get; set; }
+
+		public int InputsCount { get; set; }
+		public string NetIP { get; set; }
+		public int NetPort { get; set; }
+		public int CBDCardIndex { get; set; }
 	}
 
 	public class Configurator

@@ -688,6 +688,11 @@ namespace LandaLix
     {
       if (this.ActiveWallConnection == null)
         return;
+      WallConnectionData wallData = this.ActiveWallConnection.WallData;
+      Configurator.ConfigurationData.InputsCount = wallData.InputsCount;
+      Configurator.ConfigurationData.NetIP = wallData.NetIP;
+      Configurator.ConfigurationData.NetPort = wallData.NetPort;
+      Configurator.ConfigurationData.CBDCardIndex = wallData.CBDCardIndex;
       XmlSerializer xmlSerializer = new XmlSerializer(typeof (ObservableCollection<LayoutModel>));
       foreach (LayoutModel layout in (Collection<LayoutModel>) this.Layouts)
       {

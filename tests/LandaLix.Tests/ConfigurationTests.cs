@@ -40,20 +40,25 @@ namespace LandaLix.Tests
         }
 
         [Fact]
-        public void AWallWithALayoutSurvivesSavingAndLoading()
+        public void AWallWithALayoutSurvivesSavingAndLoadingAndTheServiceReadsItsSettings()
         {
             WallGridModel wall = WallGridModelTests.NewWallWithOverlay(new List<string>());
             wall.DeactivationCommand = WallGridModel.GetClearAllCommandForWall(2, 2);
             wall.Outputs[0].ActivationCommand = new byte[] { 3, 1, 2 };
             var data = new WallConnectionData { Name = "Hall", NetIP = "127.0.0.1", NetPort = 5000 };
             data.Layouts.Add(new LayoutModel(wall, "Morning"));
-            Configurator.ConfigurationData = new Configuration { WallConnections = new List<WallConnectionData> { data } };
+            Configurator.ConfigurationData = new Configuration { WallConnections = new List<WallConnectionData> { data },
+                InputsCount = 12, NetIP = "127.0.0.1", NetPort = 5000, CBDCardIndex = 2 };
             string file = Path.GetTempFileName();
 
             Assert.True(Configurator.SaveConfiguration(file));
             Configurator.ConfigurationData = null;
             Assert.True(Configurator.LoadConfiguration(file));
+            // the service reads the wall settings from the file the client saved
+            Assert.True(LandaLixService.Configurator.LoadConfiguration(file));
             File.Delete(file);
+            LandaLixService.Configuration service = LandaLixService.Configurator.ConfigurationData;
+            Assert.Equal(new object[] { 12, "127.0.0.1", "5000", 2 }, new object[] { service.InputsCount, service.NetIP, service.NetPort, service.CBDCardIndex });
 
             WallConnectionData read = Assert.Single(Configurator.ConfigurationData.WallConnections);
             Assert.Equal("Hall", read.Name);
