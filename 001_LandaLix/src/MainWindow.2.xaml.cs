@@ -663,6 +663,7 @@ namespace LandaLix
           return;
         this.IsDraggedVideoInputVisible = true;
         DragDrop.DoDragDrop((DependencyObject) itemsControl, (object) visualHit, DragDropEffects.Move);
+        this.IsDraggedVideoInputVisible = false;
       }
       catch (InvalidOperationException)
       {

@@ -82,17 +82,24 @@ namespace LandaLix.Tests
         {
             wall.DropVideoInput(new Point(460, 10), new InputModel(3, "HDMI-3"));
             FieldModel field = wall.Outputs[0];
+            wall.DropVideoInput(new Point(10, 10), new InputModel(1, "HDMI-1"));
+            FieldModel other = wall.Outputs[1];
             sent.Clear();
 
+            // the press that starts the drag reaches the inputs panel after the drop
             wall.DropVideoInput(new Point(500, 50), new InputModel(5, "HDMI-5"));
+            wall.VideoInputIndex = 5;
+            Assert.True(field.IsSelected);
+            Assert.False(other.IsSelected);
             wall.VideoInputIndex = 6;
             wall.SelectField(null);
             wall.VideoInputIndex = 8;
 
-            Assert.Single(wall.Outputs);
+            Assert.Equal(2, wall.Outputs.Count);
+            Assert.Equal(1, other.VideoInputIndex);
             Assert.Equal(6, field.VideoInputIndex);
             Assert.Equal("HDMI 6", field.VideoInputName);
-            Assert.Equal(new[] { "03-02-05", "03-02-06" }, sent);
+            Assert.Equal(new[] { "03-02-05", "03-02-05", "03-02-06" }, sent);
         }
 
         [Fact]
@@ -173,25 +180,31 @@ namespace LandaLix.Tests
             Assert.True(overlay.IsSelected);
             Assert.Equal("03-01-07", sent.Last());
 
+            // two blocks painted, each sent as a mouse-up does
             overlay.AddInnerField(new Point(0, 0), new Point(225.1, 112.6), new System.Windows.Size(450, 229));
+            overlay.UpdateFieldOnOverlay(overlay.PaintingField);
+            overlay.AddInnerField(new Point(225.1, 0), new Point(450, 112.6), new System.Windows.Size(450, 229));
+            overlay.UpdateFieldOnOverlay(overlay.PaintingField);
             SimpleFieldModel block = overlay.InnerFields[0];
             sent.Clear();
             block.Move(96, 48);
             block.MoveFinishedHandler(block);
             Assert.Equal(new[]
             {
-                "05-01-01-05-01-02-05-01-03-05-01-04",
-                "04-01-01-01-00-60-00-35-03-C0-02-12",
+                "05-01-03-05-01-04",
+                "04-01-02-01-00-60-00-35-03-C0-02-12",
                 "06-01-01-01"
             }, sent);
 
             sent.Clear();
             block.CloseHandler(block);
-            Assert.Empty(overlay.InnerFields);
-            Assert.Equal(new[] { "05-01-01-05-01-02-05-01-03-05-01-04" }, sent);
+            Assert.Equal("2", Assert.Single(overlay.InnerFields).Id);
+            Assert.Equal(new[] { "05-01-01-05-01-03-05-01-04" }, sent);
 
+            sent.Clear();
             overlay.CBDModeHandler(overlay);
             Assert.IsType<SimpleFieldModel>(Assert.Single(wall.Outputs));
+            Assert.Equal("05-01-01-05-01-02-05-01-03-05-01-04", sent[0]);
         }
 
         [Fact]

@@ -210,12 +210,14 @@ namespace LandaLix.Models
         }
 
         /// <summary>
-        /// Sends one close command for the whole overlay, not just the given block, to every
-        /// attached channel; the field argument does not affect the command.
+        /// Closes on the wall every block that the overlay does not hold, on every attached
+        /// channel; the field argument does not affect the command.
         /// </summary>
         public void CloseFieldOnWall(FieldModel field)
         {
             byte[] closeCmd = OwnerWall.GetLinearCloseCommandForChildField(this, OverlayFieldModel.MaxBlocksCount);
+            if (closeCmd.Length == 0)
+                return;
             if(OwnerWall.SendCommandToComHandler != null)
                 OwnerWall.SendCommandToComHandler(closeCmd);
             if (OwnerWall.SendCommandToNetHandler != null)

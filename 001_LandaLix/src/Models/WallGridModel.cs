@@ -285,6 +285,7 @@ namespace LandaLix.Models
             }
             else if (target != null)
             {
+                SelectField(target);
                 SwitchField(target, input.Id);
             }
             else
@@ -479,12 +480,14 @@ namespace LandaLix.Models
             return command.ToArray();
         }
 
-        // 0x05 for blocks 1 to maxBlocks of the CBD card
+        // 0x05 for each block from 1 to maxBlocks of the CBD card that the overlay does not hold
         public byte[] GetLinearCloseCommandForChildField(OverlayFieldModel overlay, int maxBlocks)
         {
             List<byte> command = new List<byte>();
             for (int block = 1; block <= maxBlocks; block++)
             {
+                if (overlay.InnerFields.Any(item => item.Id == block.ToString()))
+                    continue;
                 command.Add(0x05);
                 command.Add((byte)CBDCardIndex);
                 command.Add((byte)block);
