@@ -295,6 +295,7 @@ namespace LandaLix
         WallConnectionModel wallConnectionModel = new WallConnectionModel(screenResolution, this.WallsTabControl.ActualWidth - 160.0, this.WallsTabControl.ActualHeight, wallConnection.InputsCount, wallConnection.ColumnsCount, wallConnection.RowsCount, wallConnection.CBDCardIndex, wallConnection.CBDInputIndex, wallConnection.Name, wallConnection.NetIP, wallConnection.NetPort, wallConnection.ComName, wallConnection.ComRate);
         wallConnectionModel.WallColor = new BrushConverter().ConvertFromString(wallConnection.BrushColor) as SolidColorBrush;
         wallConnectionModel.WallData.Layouts = new List<LayoutModel>((IEnumerable<LayoutModel>) wallConnection.Layouts);
+        wallConnectionModel.WallData.CBDModeActive = wallConnection.CBDModeActive;
         foreach (LayoutModel layout in wallConnectionModel.WallData.Layouts)
         {
           layout.LayoutClickHandler = new MenuItemClickDelegate(this.SelectLayout);
@@ -367,6 +368,7 @@ namespace LandaLix
     {
       if (this.ActiveWallConnection == null)
         return;
+      this.ActiveWallConnection.WallData.CBDModeActive = isOverlayModeActive;
       this.ActiveWallConnection.UpdateVideoInputs(new InputClickDelegate(this.ChangeVideoInput));
       this.ActiveVideoInput = Enumerable.First<InputModel>((IEnumerable<InputModel>) this.ActiveWallConnection.VideoInputs);
     }
@@ -433,12 +435,18 @@ namespace LandaLix
       }
       else
       {
+        int index = this.WallsCollection.Items.FindIndex((Predicate<WallConnectionModel>) (item => item == connectionModel));
         this.ActiveWallConnection = this.WallsCollection.AddWallConnection(screenResolution, this.WallsTabControl.ActualWidth - 160.0, this.WallsTabControl.ActualHeight, connectionModel.WallData);
+        if (index >= 0)
+        {
+          this.WallsCollection.Items[index] = this.ActiveWallConnection;
+          this.WallsCollection.Items.RemoveAt(this.WallsCollection.Items.Count - 1);
+        }
         this.ActiveWallConnection.WallColor = connectionModel.WallColor;
         this.ActiveWallConnection.SetEditFieldSizePositionHandler(new EditFieldSizePositionDelegate(this.EditFieldSizePosition));
         this.ActiveWallConnection.IsActive = true;
         this.WallsCollection.UpdateConnections();
-        this.UpdateVideoInputs(false);
+        this.UpdateVideoInputs(this.ActiveWallConnection.WallData.CBDModeActive);
         this.ActiveWallConnection.SetVideoInputIndex(this.ActiveVideoInput.Id);
         this.ActiveWallIndex = this.WallsCollection.ActiveItems.Count - 1;
       }
@@ -518,7 +526,7 @@ namespace LandaLix
       else
       {
         this.IsSchedulerPaused = true;
-        VideoWallDialog videoWallDialog = new VideoWallDialog(Configurator.ConfigurationData.Resolutions, this.ActiveResolution, this.ActiveWallConnection.WallData.RowsCount, this.ActiveWallConnection.WallData.ColumnsCount, this.ActiveWallConnection.WallData.InputsCount, false, this.ActiveWallConnection.WallData.CBDCardIndex, this.ActiveWallConnection.WallData.CBDInputIndex);
+        VideoWallDialog videoWallDialog = new VideoWallDialog(Configurator.ConfigurationData.Resolutions, this.ActiveResolution, this.ActiveWallConnection.WallData.RowsCount, this.ActiveWallConnection.WallData.ColumnsCount, this.ActiveWallConnection.WallData.InputsCount, this.ActiveWallConnection.WallData.CBDModeActive, this.ActiveWallConnection.WallData.CBDCardIndex, this.ActiveWallConnection.WallData.CBDInputIndex);
         videoWallDialog.DisplayWidth = this.ActiveWallConnection.WallModel.DeviceResolution.Width;
         videoWallDialog.DisplayHeight = this.ActiveWallConnection.WallModel.DeviceResolution.Height;
         videoWallDialog.Owner = (Window) this;
