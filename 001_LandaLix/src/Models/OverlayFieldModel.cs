@@ -215,13 +215,7 @@ namespace LandaLix.Models
         /// </summary>
         public void CloseFieldOnWall(FieldModel field)
         {
-            byte[] closeCmd = OwnerWall.GetLinearCloseCommandForChildField(this, OverlayFieldModel.MaxBlocksCount);
-            if (closeCmd.Length == 0)
-                return;
-            if(OwnerWall.SendCommandToComHandler != null)
-                OwnerWall.SendCommandToComHandler(closeCmd);
-            if (OwnerWall.SendCommandToNetHandler != null)
-                OwnerWall.SendCommandToNetHandler(closeCmd);
+            OwnerWall.SendCommand(OwnerWall.GetLinearCloseCommandForChildField(this, OverlayFieldModel.MaxBlocksCount));
         }
 
         /// <summary>

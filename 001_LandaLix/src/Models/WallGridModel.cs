@@ -541,7 +541,8 @@ namespace LandaLix.Models
             ResizeFieldFinished(field);
         }
 
-        private void SendCommand(byte[] command)
+        // sends a non-empty command to every attached channel
+        public void SendCommand(byte[] command)
         {
             if (command.Length == 0)
                 return;
