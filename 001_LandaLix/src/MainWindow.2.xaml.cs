@@ -448,7 +448,7 @@ namespace LandaLix
         this.WallsCollection.UpdateConnections();
         this.UpdateVideoInputs(this.ActiveWallConnection.WallData.CBDModeActive);
         this.ActiveWallConnection.SetVideoInputIndex(this.ActiveVideoInput.Id);
-        this.ActiveWallIndex = this.WallsCollection.ActiveItems.Count - 1;
+        this.ActiveWallIndex = this.WallsCollection.ActiveItems.IndexOf(this.ActiveWallConnection);
       }
     }
 
