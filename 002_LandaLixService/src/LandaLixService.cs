@@ -3,6 +3,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Xml;
 using System.IO;
+using System.Security;
 
 
 namespace LandaLixService
@@ -52,7 +53,7 @@ namespace LandaLixService
 			catch (Exception exp)
 			{
 				// The exception text goes back as the body of <response> instead of a fault.
-				return GetXmlResponse(exp.Message);
+				return GetXmlResponse(SecurityElement.Escape(exp.Message));
 			}
 		}
 
@@ -67,11 +68,11 @@ namespace LandaLixService
 				doc.Load(Path.Combine(
 					Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
 					Configurator.ConfigurationData.LayoutsFileName));
-				return GetXmlResponse(string.Format(doc.DocumentElement.OuterXml));
+				return GetXmlResponse(doc.DocumentElement.OuterXml);
 			}
 			catch (Exception exp)
 			{
-				return GetXmlResponse(exp.Message);
+				return GetXmlResponse(SecurityElement.Escape(exp.Message));
 			}
 		}
 	}

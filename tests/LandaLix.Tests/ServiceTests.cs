@@ -93,6 +93,10 @@ namespace LandaLix.Tests
                 Assert.Equal("<response><ArrayOfLayoutModel><LayoutModel><Name>Morning</Name></LayoutModel></ArrayOfLayoutModel></response>",
                     GetWhenUp(host, "GetAllLayers/clientId=1"));
 
+                File.WriteAllText(Path.Combine(folder, "walls.xml"), "<ArrayOfLayoutModel><LayoutModel><Name>{Evening}</Name></LayoutModel></ArrayOfLayoutModel>");
+                Assert.Equal("<response><ArrayOfLayoutModel><LayoutModel><Name>{Evening}</Name></LayoutModel></ArrayOfLayoutModel></response>",
+                    Get("GetAllLayers/clientId=1"));
+
                 File.Delete(Path.Combine(folder, "walls.xml"));
                 string answer = Get("GetAllLayers/clientId=1");
                 Assert.StartsWith("<response>", answer);
