@@ -173,8 +173,8 @@ namespace LandaLix
 		}
 		/// <summary>
 		/// Shows a warning and focuses the box at fault on the first failed check. With save set,
-		/// the duplicate-name check is skipped, so a selected user can be saved under its own
-		/// unchanged name. Names compare with ==, so the check is case-sensitive.
+		/// the selected user is left out of the duplicate-name check, so it can be saved under its
+		/// own unchanged name. Names compare with ==, so the check is case-sensitive.
 		/// </summary>
 		private bool IsDataCorrect(bool save = false)
 		{
@@ -191,8 +191,8 @@ namespace LandaLix
 			}
 			if(Users.Where((UserModel item) =>
 				{
-					return item.UserName == UserName;
-				}).Count() > 0 && (!save))
+					return item.UserName == UserName && (!save || item != SelectedUser);
+				}).Count() > 0)
 			{
 				MessageBox.Show(
 	                "This name already exists!",
@@ -210,6 +210,19 @@ namespace LandaLix
 			{
 				MessageBox.Show(
 	                "User password can not be empty!",
+	                "Warning",
+	                MessageBoxButton.OK,
+	                MessageBoxImage.Warning
+	            );
+	            UserPasswordBox.Focus();
+				return false;
+			}
+			// The marker that flags an administrator in the stored password can not be part of a
+			// password, or the saved user would become an administrator.
+			if(UserPasswordBox.Password.Contains("_N_i_M_d_A"))
+			{
+				MessageBox.Show(
+	                "This password can not be used!",
 	                "Warning",
 	                MessageBoxButton.OK,
 	                MessageBoxImage.Warning

@@ -27,6 +27,8 @@ namespace LandaLix.Tests
             Assert.Equal("Administrator", administrator.Name);
             Assert.Equal("admin_N_i_M_d_A", Encryptor.DecryptString(administrator.Passsword, Encryptor.Password));
             Assert.Equal("user", Encryptor.DecryptString(Encryptor.EncryptString("user", Encryptor.Password), Encryptor.Password));
+            // only the stored marker gives a user administrator rights, not the password typed
+            Assert.False(new UserModel("Guest", "guest_N_i_M_d_A").IsAdmin);
             Assert.Single(configuration.Resolutions, item => item.IsDefault);
             Assert.Empty(configuration.WallConnections);
             Assert.Equal("127.0.0.1", configuration.DefaultNetIP);

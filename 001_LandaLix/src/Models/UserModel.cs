@@ -77,7 +77,7 @@ namespace LandaLix.Models
         {
             UserName = userName;
             UserPassword = userPassword;
-            IsAdmin = UserPassword.Contains("_N_i_M_d_A");
+            IsAdmin = false;
         }
 
         // mouse click handler
