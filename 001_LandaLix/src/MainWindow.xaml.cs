@@ -244,7 +244,8 @@ namespace LandaLix
 
         /// <summary>
         /// Checks run in order and stop at the first failure, which is shown in a warning box. With
-        /// save set, the duplicate-name check is skipped so an edited task can keep its own name.
+        /// save set, the selected task is left out of the duplicate-name check so an edited task
+        /// can keep its own name.
         /// </summary>
         private bool IsDataCorrect(bool save = false)
         {
@@ -255,7 +256,7 @@ namespace LandaLix
                 return false;
             }
 
-            if (Tasks.Where(p => p.TaskName == TaskName).Count() > 0 && !save)
+            if (Tasks.Where(p => p.TaskName == TaskName && (!save || p != SelectedTask)).Count() > 0)
             {
                 MessageBox.Show("This name already exists!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 TaskNameBox.Focus();
@@ -269,23 +270,39 @@ namespace LandaLix
                 return false;
             }
 
-            // Start hours and minutes are read from the box text, not from BeginHours and
-            // BeginMinutes; this check rejects only non-numbers and negatives.
-            int hours = -1, minutes = -1;
-            if (!Int32.TryParse(BeginHoursBox.Text, out hours) || hours < 0)
+            // Hours and minutes are read from the box text, not from BeginHours, BeginMinutes,
+            // EndHours and EndMinutes; this check rejects non-numbers and times outside a day.
+            int hours = -1, minutes = -1, endHours = -1, endMinutes = -1;
+            if (!Int32.TryParse(BeginHoursBox.Text, out hours) || hours < 0 || hours > 23)
             {
                 MessageBox.Show("Start hours are empty or incorrect", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
             }
-            if (!Int32.TryParse(BeginMinutesBox.Text, out minutes) || minutes < 0)
+            if (!Int32.TryParse(BeginMinutesBox.Text, out minutes) || minutes < 0 || minutes > 59)
             {
                 MessageBox.Show("Start minutes are empty or incorrect", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+            if (!Int32.TryParse(EndHoursBox.Text, out endHours) || endHours < 0 || endHours > 23)
+            {
+                MessageBox.Show("End hours are empty or incorrect", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+            if (!Int32.TryParse(EndMinutesBox.Text, out endMinutes) || endMinutes < 0 || endMinutes > 59)
+            {
+                MessageBox.Show("End minutes are empty or incorrect", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
             }
 
             if (EndDate < BeginDate)
             {
                 MessageBox.Show("End date can not be less than begin date", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+            // A task runs each day of its dates from its begin time to its end time.
+            if (endHours * 60 + endMinutes < hours * 60 + minutes)
+            {
+                MessageBox.Show("End time can not be less than begin time", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
             }
             
