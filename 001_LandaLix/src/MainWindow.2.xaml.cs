@@ -348,12 +348,17 @@ namespace LandaLix
         {
           foreach (TaskModel task in this.Tasks)
           {
-            if (task.BeginTime.Date <= DateTime.Now.Date && task.EndTime.Date >= DateTime.Now.Date && DateTime.Now.Hour >= task.BeginTime.Hour && DateTime.Now.Minute >= task.BeginTime.Minute)
+            if (task.BeginTime.Date <= DateTime.Now.Date && task.EndTime.Date >= DateTime.Now.Date && DateTime.Now.TimeOfDay >= task.BeginTime.TimeOfDay && DateTime.Now.TimeOfDay <= task.EndTime.TimeOfDay)
             {
               if (!task.IsRunning)
               {
-                this.SelectLayout(task.LayoutName);
-                this.ApplyLayout(task.LayoutName, true);
+                this.Dispatcher.Invoke((Action) (() =>
+                {
+                  if (!Enumerable.Any<LayoutModel>((IEnumerable<LayoutModel>) this.Layouts, (Func<LayoutModel, bool>) (item => item.Name == task.LayoutName)))
+                    return;
+                  this.SelectLayout(task.LayoutName);
+                  this.ApplyLayout(task.LayoutName, true);
+                }));
                 task.IsRunning = true;
               }
             }
