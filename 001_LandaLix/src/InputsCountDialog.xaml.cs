@@ -69,7 +69,7 @@ namespace LandaLix
         
         public void OnOkClick(object sender, RoutedEventArgs e)
         {
-		    if (this.InputsCount < 0)
+		    if (this.InputsCount < MinInputsCount)
 		    {
 			    MessageBox.Show("Invalid inputs count", "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 this.InputsCount = 8;

@@ -127,7 +127,7 @@ namespace LandaLix
           return;
         this.activeWallIndex = value;
         this.NotifyPropertyChanged(nameof (ActiveWallIndex));
-        this.ActiveWallConnection = this.WallsCollection.ActiveItems[this.ActiveWallIndex];
+        this.ActiveWallConnection = this.ActiveWallIndex >= 0 ? this.WallsCollection.ActiveItems[this.ActiveWallIndex] : (WallConnectionModel) null;
       }
     }
 
@@ -418,7 +418,7 @@ namespace LandaLix
     {
       if (this.WallsCollection.HasConnections())
       {
-        this.ActiveWallConnection = Enumerable.First<WallConnectionModel>((IEnumerable<WallConnectionModel>) this.WallsCollection.ActiveItems);
+        this.ActiveWallConnection = Enumerable.Last<WallConnectionModel>((IEnumerable<WallConnectionModel>) this.WallsCollection.ActiveItems);
         this.ActiveWallIndex = this.WallsCollection.ActiveItems.Count - 1;
       }
       else

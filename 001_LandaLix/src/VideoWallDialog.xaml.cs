@@ -290,15 +290,16 @@ namespace LandaLix
 		}
 		/// <summary>
 		/// Rescales the existing model to the new area instead of rebuilding it, so the grid
-		/// settings are kept.
+		/// settings are kept. Before the first model is built there is nothing to rescale.
 		/// </summary>
 		public void OnSizeChanged(object sender, SizeChangedEventArgs e)
 		{
-			WallModel.Resize(
-				this.WallsTabControl.ActualWidth, 
-				this.WallsTabControl.ActualHeight, 
-				0.9
-			);
+			if(WallModel != null)
+				WallModel.Resize(
+					this.WallsTabControl.ActualWidth, 
+					this.WallsTabControl.ActualHeight, 
+					0.9
+				);
 		}
 		public void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
