@@ -222,10 +222,7 @@ namespace LandaLix.Models
         {
             try 
             {
-                if(NetClient.Connected)
-                {
-                    NetClient.Close();
-                }
+                NetClient.Close();
                 NetClient = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 NetClient.Connect(new IPEndPoint(IPAddress.Parse(WallData.NetIP), WallData.NetPort));
                 return true;
@@ -265,8 +262,8 @@ namespace LandaLix.Models
                 if (NetClient.Connected)
                 {
                     NetClient.Shutdown(SocketShutdown.Both);
-                    NetClient.Close();
                 }
+                NetClient.Close();
                 if (ComClient.IsOpen)
                 {
                     ComClient.Close();
@@ -331,8 +328,9 @@ namespace LandaLix.Models
                     ComClient.Write(commandSequence, 0, commandSequence.Length);
                 }
             }
-            catch(Exception)
+            catch(Exception exception)
             {
+                MessageBox.Show(exception.Message);
             }
         }
 
