@@ -348,7 +348,8 @@ namespace LandaLix
         {
           foreach (TaskModel task in this.Tasks)
           {
-            if (task.BeginTime.Date <= DateTime.Now.Date && task.EndTime.Date >= DateTime.Now.Date && DateTime.Now.TimeOfDay >= task.BeginTime.TimeOfDay && DateTime.Now.TimeOfDay <= task.EndTime.TimeOfDay)
+            int minutes = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
+            if (task.BeginTime.Date <= DateTime.Now.Date && task.EndTime.Date >= DateTime.Now.Date && minutes >= task.BeginTime.Hour * 60 + task.BeginTime.Minute && minutes <= task.EndTime.Hour * 60 + task.EndTime.Minute)
             {
               if (!task.IsRunning)
               {
