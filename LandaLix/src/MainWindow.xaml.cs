@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Media3D;
 using System.Xml.Serialization;
 using Size = System.Drawing.Size;
 
@@ -41,7 +40,7 @@ namespace LandaLix
       PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
       if (propertyChanged == null)
         return;
-      propertyChanged((object) this, new PropertyChangedEventArgs(propertyName));
+      propertyChanged(this, new PropertyChangedEventArgs(propertyName));
     }
 
     public bool IsWindowMaximized
@@ -127,7 +126,7 @@ namespace LandaLix
           return;
         this.activeWallIndex = value;
         this.NotifyPropertyChanged(nameof (ActiveWallIndex));
-        this.ActiveWallConnection = this.ActiveWallIndex >= 0 ? this.WallsCollection.ActiveItems[this.ActiveWallIndex] : (WallConnectionModel) null;
+        this.ActiveWallConnection = this.ActiveWallIndex >= 0 ? this.WallsCollection.ActiveItems[this.ActiveWallIndex] : null;
       }
     }
 
@@ -220,14 +219,14 @@ namespace LandaLix
       Console.WriteLine("Loading configuration...");
       if (!Configurator.LoadConfiguration(Configurator.ConfigFileName))
       {
-        int num = (int) System.Windows.MessageBox.Show("Configuration file is corrupted!", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+        MessageBox.Show("Configuration file is corrupted!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
       }
       else
       {
         Console.WriteLine("Done");
-        ResolutionData resolutionData = Enumerable.FirstOrDefault<ResolutionData>(Enumerable.Where<ResolutionData>((IEnumerable<ResolutionData>) Configurator.ConfigurationData.Resolutions, (Func<ResolutionData, bool>) (item => item.IsDefault)));
+        ResolutionData resolutionData = Configurator.ConfigurationData.Resolutions.Where(item => item.IsDefault).FirstOrDefault();
         this.ActiveResolution = new ResolutionModel(resolutionData.Width, resolutionData.Height);
-        this.DataContext = (object) this;
+        this.DataContext = this;
       }
     }
 
@@ -253,38 +252,38 @@ namespace LandaLix
 
     private bool TryToAuthorize()
     {
-      bool flag = false;
+      bool isAuthorized = false;
       this.CurrentUserName = string.Empty;
       while (true)
       {
         UserEnterDialog userEnterDialog = new UserEnterDialog(Configurator.ConfigurationData.Users);
-        userEnterDialog.Owner = (Window) this;
+        userEnterDialog.Owner = this;
         userEnterDialog.ShowDialog();
         if (!userEnterDialog.ModalResult)
           break;
         this.CurrentUserName = userEnterDialog.SelectedUser.UserName;
-        UserData userData = Enumerable.FirstOrDefault<UserData>(Enumerable.Where<UserData>((IEnumerable<UserData>) Configurator.ConfigurationData.Users, (Func<UserData, bool>) (item => item.Name == this.CurrentUserName)));
+        UserData userData = Configurator.ConfigurationData.Users.Where(item => item.Name == this.CurrentUserName).FirstOrDefault();
         if (userData == null)
         {
-          if (System.Windows.MessageBox.Show("This user doen't exists! Try again?", "Error", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+          if (MessageBox.Show("This user doen't exists! Try again?", "Error", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
             break;
           continue;
         }
-        string str = Encryptor.DecryptString(userData.Passsword, Encryptor.Password);
-        int length = str.IndexOf("_N_i_M_d_A");
-        if (length >= 0)
-          str = str.Remove(length);
-        if (str != userEnterDialog.UserPassword)
+        string password = Encryptor.DecryptString(userData.Passsword, Encryptor.Password);
+        int markerIndex = password.IndexOf("_N_i_M_d_A");
+        if (markerIndex >= 0)
+          password = password.Remove(markerIndex);
+        if (password != userEnterDialog.UserPassword)
         {
-          if (System.Windows.MessageBox.Show("Wrong password! Try with other?", "Error", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+          if (MessageBox.Show("Wrong password! Try with other?", "Error", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
             break;
           continue;
         }
-        this.IsAdminMode = length >= 0;
-        flag = true;
+        this.IsAdminMode = markerIndex >= 0;
+        isAuthorized = true;
         break;
       }
-      return flag;
+      return isAuthorized;
     }
 
     private void RestoreConnections()
@@ -294,7 +293,7 @@ namespace LandaLix
       {
         WallConnectionModel wallConnectionModel = new WallConnectionModel(screenResolution, this.WallsTabControl.ActualWidth - 160.0, this.WallsTabControl.ActualHeight, wallConnection.InputsCount, wallConnection.ColumnsCount, wallConnection.RowsCount, wallConnection.CBDCardIndex, wallConnection.CBDInputIndex, wallConnection.Name, wallConnection.NetIP, wallConnection.NetPort, wallConnection.ComName, wallConnection.ComRate);
         wallConnectionModel.WallColor = new BrushConverter().ConvertFromString(wallConnection.BrushColor) as SolidColorBrush;
-        wallConnectionModel.WallData.Layouts = new List<LayoutModel>((IEnumerable<LayoutModel>) wallConnection.Layouts);
+        wallConnectionModel.WallData.Layouts = new List<LayoutModel>(wallConnection.Layouts);
         wallConnectionModel.WallData.CBDModeActive = wallConnection.CBDModeActive;
         foreach (LayoutModel layout in wallConnectionModel.WallData.Layouts)
         {
@@ -311,16 +310,15 @@ namespace LandaLix
       this.Layouts = new ObservableCollection<LayoutModel>();
       if (this.ActiveWallConnection.WallData.Layouts == null)
         return;
-      this.ActiveWallConnection.WallData.Layouts.ForEach((Action<LayoutModel>) (layout => this.Layouts.Add(layout)));
+      this.ActiveWallConnection.WallData.Layouts.ForEach(layout => this.Layouts.Add(layout));
     }
 
     private void LoadTasks()
     {
       this.Tasks = new List<TaskModel>();
-      foreach (TaskData task in Configurator.ConfigurationData.Tasks)
+      foreach (TaskData taskData in Configurator.ConfigurationData.Tasks)
       {
-        TaskData taskData = task;
-        string layoutName = Enumerable.Count<LayoutModel>(Enumerable.Where<LayoutModel>((IEnumerable<LayoutModel>) this.Layouts, (Func<LayoutModel, bool>) (item => item.Name == taskData.LayoutName))) > 0 ? taskData.LayoutName : string.Empty;
+        string layoutName = this.Layouts.Where(item => item.Name == taskData.LayoutName).Count() > 0 ? taskData.LayoutName : string.Empty;
         TaskModel taskModel = new TaskModel(taskData.Name, layoutName, taskData.BeginTime, taskData.EndTime);
         this.Tasks.Add(taskModel);
       }
@@ -353,13 +351,13 @@ namespace LandaLix
             {
               if (!task.IsRunning)
               {
-                this.Dispatcher.Invoke((Action) (() =>
+                this.Dispatcher.Invoke(() =>
                 {
-                  if (!Enumerable.Any<LayoutModel>((IEnumerable<LayoutModel>) this.Layouts, (Func<LayoutModel, bool>) (item => item.Name == task.LayoutName)))
+                  if (!this.Layouts.Any(item => item.Name == task.LayoutName))
                     return;
                   this.SelectLayout(task.LayoutName);
                   this.ApplyLayout(task.LayoutName, true);
-                }));
+                });
                 task.IsRunning = true;
               }
             }
@@ -376,7 +374,7 @@ namespace LandaLix
         return;
       this.ActiveWallConnection.WallData.CBDModeActive = isOverlayModeActive;
       this.ActiveWallConnection.UpdateVideoInputs(new InputClickDelegate(this.ChangeVideoInput));
-      this.ActiveVideoInput = Enumerable.First<InputModel>((IEnumerable<InputModel>) this.ActiveWallConnection.VideoInputs);
+      this.ActiveVideoInput = this.ActiveWallConnection.VideoInputs.First();
     }
 
     public void OnSizeChanged(object sender, SizeChangedEventArgs e)
@@ -396,11 +394,11 @@ namespace LandaLix
     {
       this.IsSchedulerPaused = true;
       ConnectionsListDialog connectionsListDialog = new ConnectionsListDialog(this.WallsCollection.Items);
-      connectionsListDialog.Owner = (Window) this;
+      connectionsListDialog.Owner = this;
       connectionsListDialog.ShowDialog();
       for (int index = this.WallsCollection.Items.Count - 1; index >= 0; --index)
       {
-        if (Enumerable.FirstOrDefault<WallConnectionModel>(Enumerable.Where<WallConnectionModel>((IEnumerable<WallConnectionModel>) connectionsListDialog.ConnectionsList, (Func<WallConnectionModel, bool>) (item => item.Name == this.WallsCollection.Items[index].Name))) == null)
+        if (connectionsListDialog.ConnectionsList.Where(item => item.Name == this.WallsCollection.Items[index].Name).FirstOrDefault() == null)
           this.WallsCollection.Items.RemoveAt(index);
       }
       this.WallsCollection.UpdateConnections();
@@ -419,13 +417,13 @@ namespace LandaLix
     {
       if (this.WallsCollection.HasConnections())
       {
-        this.ActiveWallConnection = Enumerable.Last<WallConnectionModel>((IEnumerable<WallConnectionModel>) this.WallsCollection.ActiveItems);
+        this.ActiveWallConnection = this.WallsCollection.ActiveItems.Last();
         this.ActiveWallIndex = this.WallsCollection.ActiveItems.Count - 1;
       }
       else
       {
         this.Layouts.Clear();
-        this.ActiveWallConnection = (WallConnectionModel) null;
+        this.ActiveWallConnection = null;
         this.ActiveWallIndex = -1;
       }
     }
@@ -441,7 +439,7 @@ namespace LandaLix
       }
       else
       {
-        int index = this.WallsCollection.Items.FindIndex((Predicate<WallConnectionModel>) (item => item == connectionModel));
+        int index = this.WallsCollection.Items.FindIndex(item => item == connectionModel);
         this.ActiveWallConnection = this.WallsCollection.AddWallConnection(screenResolution, this.WallsTabControl.ActualWidth - 160.0, this.WallsTabControl.ActualHeight, connectionModel.WallData);
         if (index >= 0)
         {
@@ -464,18 +462,18 @@ namespace LandaLix
       {
         this.IsSchedulerPaused = true;
         SettingsDialog settingsDialog = new SettingsDialog(Configurator.ConfigurationData.DefaultComName, Configurator.ConfigurationData.DefaultComRate, Configurator.ConfigurationData.DefaultNetIP, Configurator.ConfigurationData.DefaultNetPort);
-        settingsDialog.Owner = (Window) this;
+        settingsDialog.Owner = this;
         settingsDialog.ShowDialog();
         if (settingsDialog.ModalResult)
         {
-          bool flag = true;
+          bool isNewConnection = true;
           bool repeat = false;
           foreach (WallConnectionModel activeItem in this.WallsCollection.ActiveItems)
           {
             if (activeItem.WallData.NetIP == settingsDialog.SelectedNetIP)
             {
-              flag = false;
-              if (System.Windows.MessageBox.Show("Selected connection already exists. Try again?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+              isNewConnection = false;
+              if (MessageBox.Show("Selected connection already exists. Try again?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
               {
                 repeat = true;
                 break;
@@ -484,7 +482,7 @@ namespace LandaLix
               break;
             }
           }
-          if (flag)
+          if (isNewConnection)
           {
             Size screenResolution = new Size(Configurator.ConfigurationData.ScreenWidth, Configurator.ConfigurationData.ScreenHeight);
             string name = string.IsNullOrEmpty(settingsDialog.ConnectionName) ? settingsDialog.SelectedNetIP : settingsDialog.ConnectionName;
@@ -512,13 +510,13 @@ namespace LandaLix
 
     public void OnCloseWallClick(object sender, RoutedEventArgs e)
     {
-      WallConnectionModel dataContext = (sender as FrameworkElement).DataContext as WallConnectionModel;
-      if (dataContext == null)
+      WallConnectionModel wallConnection = (sender as FrameworkElement).DataContext as WallConnectionModel;
+      if (wallConnection == null)
         return;
-      this.WallsCollection.RemoveWall(dataContext);
+      this.WallsCollection.RemoveWall(wallConnection);
       if (this.WallsCollection.HasConnections())
         return;
-      this.ActiveWallConnection = (WallConnectionModel) null;
+      this.ActiveWallConnection = null;
     }
 
     private void SetVideoWallParameters(string id)
@@ -527,7 +525,7 @@ namespace LandaLix
         return;
       if (!this.IsAdminMode)
       {
-        int num1 = (int) System.Windows.MessageBox.Show("You don't have permission to manage video wall parameters", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        MessageBox.Show("You don't have permission to manage video wall parameters", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
       }
       else
       {
@@ -535,7 +533,7 @@ namespace LandaLix
         VideoWallDialog videoWallDialog = new VideoWallDialog(Configurator.ConfigurationData.Resolutions, this.ActiveResolution, this.ActiveWallConnection.WallData.RowsCount, this.ActiveWallConnection.WallData.ColumnsCount, this.ActiveWallConnection.WallData.InputsCount, this.ActiveWallConnection.WallData.CBDModeActive, this.ActiveWallConnection.WallData.CBDCardIndex, this.ActiveWallConnection.WallData.CBDInputIndex);
         videoWallDialog.DisplayWidth = this.ActiveWallConnection.WallModel.DeviceResolution.Width;
         videoWallDialog.DisplayHeight = this.ActiveWallConnection.WallModel.DeviceResolution.Height;
-        videoWallDialog.Owner = (Window) this;
+        videoWallDialog.Owner = this;
         videoWallDialog.ShowDialog();
         if (videoWallDialog.ModalResult)
         {
@@ -549,9 +547,9 @@ namespace LandaLix
         {
           Configurator.ConfigurationData.ScreenWidth = videoWallDialog.ActiveResolution.Width;
           Configurator.ConfigurationData.ScreenHeight = videoWallDialog.ActiveResolution.Height;
-          ResolutionModel activeResolution = this.ActiveResolution;
+          ResolutionModel oldResolution = this.ActiveResolution;
           this.ActiveResolution = new ResolutionModel(videoWallDialog.ActiveResolution);
-          this.ActiveWallConnection.WallModel.SetResolution(activeResolution, this.ActiveResolution, videoWallDialog.Resolutions.IndexOf(videoWallDialog.ActiveResolution));
+          this.ActiveWallConnection.WallModel.SetResolution(oldResolution, this.ActiveResolution, videoWallDialog.Resolutions.IndexOf(videoWallDialog.ActiveResolution));
         }
         this.IsSchedulerPaused = false;
       }
@@ -561,14 +559,14 @@ namespace LandaLix
     {
       if (!this.IsAdminMode)
       {
-        int num = (int) System.Windows.MessageBox.Show("You don't have permission to manage users", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        MessageBox.Show("You don't have permission to manage users", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
       }
       else
       {
         this.IsSchedulerPaused = true;
         UsersListDialog usersListDialog = new UsersListDialog(this.IsAdminMode);
         usersListDialog.SetUsers(Configurator.ConfigurationData.Users);
-        usersListDialog.Owner = (Window) this;
+        usersListDialog.Owner = this;
         usersListDialog.ShowDialog();
         Configurator.ConfigurationData.Users.Clear();
         foreach (UserModel user in usersListDialog.Users)
@@ -581,16 +579,16 @@ namespace LandaLix
     {
       if (!this.IsAdminMode)
       {
-        int num = (int) System.Windows.MessageBox.Show("You don't have permission to manage schedules", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        MessageBox.Show("You don't have permission to manage schedules", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
       }
       else
       {
         this.IsSchedulerPaused = true;
         SchedulesDialog schedulesDialog = new SchedulesDialog();
         schedulesDialog.SetTasks(this.Tasks, this.Layouts);
-        schedulesDialog.Owner = (Window) this;
+        schedulesDialog.Owner = this;
         schedulesDialog.ShowDialog();
-        this.Tasks = new List<TaskModel>((IEnumerable<TaskModel>) schedulesDialog.Tasks);
+        this.Tasks = new List<TaskModel>(schedulesDialog.Tasks);
         Configurator.ConfigurationData.Tasks.Clear();
         foreach (TaskModel task in this.Tasks)
           Configurator.ConfigurationData.Tasks.Add(new TaskData(task.TaskName, task.LayoutName, task.BeginTime, task.EndTime));
@@ -603,7 +601,7 @@ namespace LandaLix
     private void EditFieldSizePosition(FieldModel field, int maxWidth, int maxHeight)
     {
       FieldSizePositionDialog sizePositionDialog = new FieldSizePositionDialog(field.Field, maxWidth, maxHeight);
-      sizePositionDialog.Owner = (Window) this;
+      sizePositionDialog.Owner = this;
       sizePositionDialog.ShowDialog();
       if (!sizePositionDialog.ModalResult)
         return;
@@ -644,7 +642,7 @@ namespace LandaLix
       this.schedulerWorker.CancelAsync();
       foreach (WallConnectionModel activeItem in this.WallsCollection.ActiveItems)
         activeItem.Dispose();
-      Configurator.ConfigurationData.WallConnections = new List<WallConnectionData>(Enumerable.Select<WallConnectionModel, WallConnectionData>((IEnumerable<WallConnectionModel>) this.WallsCollection.Items, (Func<WallConnectionModel, WallConnectionData>) (item => item.WallData)));
+      Configurator.ConfigurationData.WallConnections = new List<WallConnectionData>(this.WallsCollection.Items.Select(item => item.WallData));
       for (int index = 0; index < Configurator.ConfigurationData.Users.Count; ++index)
       {
         UserData user = Configurator.ConfigurationData.Users[index];
@@ -669,14 +667,14 @@ namespace LandaLix
     public void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
       ItemsControl itemsControl = sender as ItemsControl;
-      DependencyObject visualHit = VisualTreeHelper.HitTest((Visual) itemsControl, e.GetPosition((IInputElement) itemsControl)).VisualHit;
+      DependencyObject visualHit = VisualTreeHelper.HitTest(itemsControl, e.GetPosition(itemsControl)).VisualHit;
       try
       {
         this.DraggedVideoInput = (visualHit as FrameworkElement).DataContext as InputModel;
         if (this.DraggedVideoInput == null)
           return;
         this.IsDraggedVideoInputVisible = true;
-        DragDrop.DoDragDrop((DependencyObject) itemsControl, (object) visualHit, DragDropEffects.Move);
+        DragDrop.DoDragDrop(itemsControl, visualHit, DragDropEffects.Move);
         this.IsDraggedVideoInputVisible = false;
       }
       catch (InvalidOperationException)
@@ -688,14 +686,14 @@ namespace LandaLix
     {
       this.IsDraggedVideoInputVisible = false;
       WallGridControl child = VisualTreeManager.FindVisualChild<WallGridControl>(sender as DependencyObject, "WallGridElement");
-      this.ActiveWallConnection.WallModel.DropVideoInput(e.GetPosition((IInputElement) child), this.DraggedVideoInput);
+      this.ActiveWallConnection.WallModel.DropVideoInput(e.GetPosition(child), this.DraggedVideoInput);
     }
 
     public void OnDragOver(object sender, DragEventArgs e)
     {
       if (!this.IsDraggedVideoInputVisible)
         return;
-      Point position = e.GetPosition((IInputElement) this);
+      Point position = e.GetPosition(this);
       this.DraggedVideoInputPosition = new Thickness(position.X - 40.0, position.Y - 16.0, 0.0, 0.0);
     }
 
@@ -709,15 +707,15 @@ namespace LandaLix
       Configurator.ConfigurationData.NetPort = wallData.NetPort;
       Configurator.ConfigurationData.CBDCardIndex = wallData.CBDCardIndex;
       XmlSerializer xmlSerializer = new XmlSerializer(typeof (ObservableCollection<LayoutModel>));
-      foreach (LayoutModel layout in (Collection<LayoutModel>) this.Layouts)
+      foreach (LayoutModel layout in this.Layouts)
       {
         layout.WallModel.DeactivationCommand = WallGridModel.GetClearAllCommandForWall(this.ActiveWallConnection.WallModel.ColumnsCount, this.ActiveWallConnection.WallModel.RowsCount);
-        foreach (FieldModel output in (Collection<FieldModel>) layout.WallModel.Outputs)
+        foreach (FieldModel output in layout.WallModel.Outputs)
         {
-          List<byte> deactivationCommand = (List<byte>) null;
+          List<byte> deactivationCommand;
           byte[] switchCommand = WallGridModel.GetLinearSwitchCommandForField(output, output.VideoInputIndex, layout.WallModel.ColumnsCount, layout.WallModel.DeviceResolutionWidth, layout.WallModel.DeviceResolutionHeight);
-          byte[] linearOutputCommandForField = WallGridModel.GetLinearOutputCommandForField(output, out deactivationCommand, layout.WallModel.ColumnsCount, layout.WallModel.DeviceResolutionWidth, layout.WallModel.DeviceResolutionHeight);
-          output.ActivationCommand = Enumerable.ToArray<byte>(Enumerable.Concat<byte>((IEnumerable<byte>) Enumerable.ToList<byte>((IEnumerable<byte>) switchCommand), (IEnumerable<byte>) Enumerable.ToList<byte>((IEnumerable<byte>) linearOutputCommandForField)));
+          byte[] outputCommand = WallGridModel.GetLinearOutputCommandForField(output, out deactivationCommand, layout.WallModel.ColumnsCount, layout.WallModel.DeviceResolutionWidth, layout.WallModel.DeviceResolutionHeight);
+          output.ActivationCommand = switchCommand.Concat(outputCommand).ToArray();
           output.DeactivationCommand = deactivationCommand.ToArray();
           if (output is OverlayFieldModel)
           {
@@ -726,26 +724,26 @@ namespace LandaLix
             {
               foreach (SimpleFieldModel innerField in overlayFieldModel.InnerFields)
               {
-                byte[] fieldCommand = layout.WallModel.GetLinearOutputCommandForChildField(innerField, Enumerable.ToList<SimpleFieldModel>((IEnumerable<SimpleFieldModel>) overlayFieldModel.InnerFields), overlayFieldModel.InnerFields.Count);
+                byte[] fieldCommand = layout.WallModel.GetLinearOutputCommandForChildField(innerField, overlayFieldModel.InnerFields.ToList(), overlayFieldModel.InnerFields.Count);
                 innerField.ActivationCommand = fieldCommand;
               }
             }
           }
         }
       }
-      using (TextWriter textWriter = (TextWriter) new StreamWriter(fileName))
-        xmlSerializer.Serialize(textWriter, (object) this.Layouts);
+      using (TextWriter textWriter = new StreamWriter(fileName))
+        xmlSerializer.Serialize(textWriter, this.Layouts);
     }
 
     public void OnAddLayoutClick(object sender, RoutedEventArgs e)
     {
       if (string.IsNullOrEmpty(this.LayoutName))
       {
-        int num1 = (int) System.Windows.MessageBox.Show("Layout name can not be empty", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        MessageBox.Show("Layout name can not be empty", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
       }
-      else if (Enumerable.Count<LayoutModel>(Enumerable.Where<LayoutModel>((IEnumerable<LayoutModel>) this.Layouts, (Func<LayoutModel, bool>) (item => item.Name == this.LayoutName))) > 0)
+      else if (this.Layouts.Where(item => item.Name == this.LayoutName).Count() > 0)
       {
-        int num2 = (int) System.Windows.MessageBox.Show("This name already exists!", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        MessageBox.Show("This name already exists!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
       }
       else
       {
@@ -762,7 +760,7 @@ namespace LandaLix
 
     private void SelectLayout(string name)
     {
-      foreach (LayoutModel layout in (Collection<LayoutModel>) this.Layouts)
+      foreach (LayoutModel layout in this.Layouts)
       {
         layout.IsSelected = layout.Name == name;
         if (layout.IsSelected)
@@ -777,7 +775,7 @@ namespace LandaLix
 
     private void ApplyLayout(string name, bool certainly = false)
     {
-      MessageBoxResult messageBoxResult = certainly ? MessageBoxResult.None : System.Windows.MessageBox.Show("Do you really want to replace current layout with selected?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+      MessageBoxResult messageBoxResult = certainly ? MessageBoxResult.None : MessageBox.Show("Do you really want to replace current layout with selected?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning);
       if (messageBoxResult != MessageBoxResult.Yes && !certainly)
         return;
       this.Dispatcher.BeginInvoke((Action) (() =>
@@ -793,16 +791,16 @@ namespace LandaLix
     {
       if (this.SelectedLayout == null)
         return;
-      if (System.Windows.MessageBox.Show("Do you really want to replace selected layout?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+      if (MessageBox.Show("Do you really want to replace selected layout?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
       {
         if (string.IsNullOrEmpty(this.LayoutName))
         {
-          int num = (int) System.Windows.MessageBox.Show("Layout name can not be empty", "Warninh", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+          MessageBox.Show("Layout name can not be empty", "Warninh", MessageBoxButton.OK, MessageBoxImage.Warning);
           return;
         }
-        if (this.SelectedLayout.Name != this.LayoutName && Enumerable.Count<LayoutModel>(Enumerable.Where<LayoutModel>((IEnumerable<LayoutModel>) this.Layouts, (Func<LayoutModel, bool>) (item => item.Name == this.LayoutName))) > 0)
+        if (this.SelectedLayout.Name != this.LayoutName && this.Layouts.Where(item => item.Name == this.LayoutName).Count() > 0)
         {
-          int num = (int) System.Windows.MessageBox.Show("This name already exists!", "Warninh", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+          MessageBox.Show("This name already exists!", "Warninh", MessageBoxButton.OK, MessageBoxImage.Warning);
           return;
         }
       }
@@ -814,11 +812,11 @@ namespace LandaLix
 
     public void OnDeleteLayoutClick(object sender, RoutedEventArgs e)
     {
-      if (this.SelectedLayout == null || System.Windows.MessageBox.Show("Do you really want to delete selected layout?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+      if (this.SelectedLayout == null || MessageBox.Show("Do you really want to delete selected layout?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
         return;
       this.ActiveWallConnection.WallData.Layouts.Remove(this.SelectedLayout);
       this.Layouts.Remove(this.SelectedLayout);
-      this.SelectedLayout = (LayoutModel) null;
+      this.SelectedLayout = null;
       this.LayoutName = string.Empty;
     }
   }
