@@ -214,12 +214,12 @@ namespace LandaLix
         }
         public ObservableCollection<TaskModel> Tasks
         {
-            get => task;
+            get => tasks;
             set
             {
-                if (task != value)
+                if (tasks != value)
                 {
-                    task = value;
+                    tasks = value;
                     NotifyPropertyChanged("Tasks");
                 }
             }
@@ -429,7 +429,7 @@ namespace LandaLix
         int endMinutes;
         List<LayoutModel> layouts;
         LayoutModel selectedLayout;
-        ObservableCollection<TaskModel> task;
+        ObservableCollection<TaskModel> tasks;
     }
 
     /// <summary>

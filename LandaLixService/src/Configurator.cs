@@ -22,9 +22,9 @@ namespace LandaLixService
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(Configuration));
 
-				using (System.IO.FileStream ms = new FileStream(configFileName, FileMode.Open, FileAccess.Read))
+				using (FileStream stream = new FileStream(configFileName, FileMode.Open, FileAccess.Read))
 				{
-					ConfigurationData = (Configuration)serializer.Deserialize(ms);
+					ConfigurationData = (Configuration)serializer.Deserialize(stream);
 				}
 
 				// Guarantees a non-null ConfigurationData after a successful read.

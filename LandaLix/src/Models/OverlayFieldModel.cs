@@ -45,6 +45,9 @@ namespace LandaLix.Models
         public static readonly int FixedHorizontalResolution = 1920;
         public static readonly int FixedVerticalResolution = 1080;
 
+        // height in view pixels of the strip on top of an overlay output
+        public const double OverlayStripHeight = 24d;
+
         /// <summary>
         /// Необходимый конструктор без параметров для XmlSerializer.
         /// </summary>
@@ -90,11 +93,11 @@ namespace LandaLix.Models
         /// </summary>
         private string GenerateLinearFieldId()
         {
-            int[] campledIDs = { 1, 2, 3, 4 };
+            int[] blockIds = { 1, 2, 3, 4 };
             int result = 1;
             if (InnerFields.Count > 0)
             {
-                foreach (var id in campledIDs)
+                foreach (var id in blockIds)
                 {
                     if (InnerFields.Where(item => item.Id == id.ToString()).Count() == 0)
                     {
@@ -155,9 +158,9 @@ namespace LandaLix.Models
         public void UpdateFieldRelative(SimpleFieldModel field)
         {
             field.LeftRel = (double)field.Field.X / Field.Width;
-            field.TopRel = field.Field.Y / (Field.Height - 24d / ScaleY);
+            field.TopRel = field.Field.Y / (Field.Height - OverlayStripHeight / ScaleY);
             field.WidthRel = (double)field.Field.Width / Field.Width;
-            field.HeightRel = field.Field.Height / (Field.Height - 24d / ScaleY);
+            field.HeightRel = field.Field.Height / (Field.Height - OverlayStripHeight / ScaleY);
         }
 
         public void ResizeFieldFinished(SimpleFieldModel field)
@@ -175,8 +178,8 @@ namespace LandaLix.Models
         {
             foreach (var item in InnerFields)
             {
-                item.Move((int)(Field.Width * item.LeftRel), (int)((Field.Height - 24d / ScaleY) * item.TopRel));
-                item.Resize((int)(Field.Width * item.WidthRel), (int)((Field.Height - 24d / ScaleY) * item.HeightRel));
+                item.Move((int)(Field.Width * item.LeftRel), (int)((Field.Height - OverlayStripHeight / ScaleY) * item.TopRel));
+                item.Resize((int)(Field.Width * item.WidthRel), (int)((Field.Height - OverlayStripHeight / ScaleY) * item.HeightRel));
                 item.UpdateSize();
             }
         }
@@ -197,8 +200,8 @@ namespace LandaLix.Models
             CloseFieldOnWall(field);
             if (maximize)
             {
-                field.Move((int)(0), (int)(0));
-                field.Resize(Field.Width, Field.Height - (int)(24d / ScaleY));
+                field.Move(0, 0);
+                field.Resize(Field.Width, Field.Height - (int)(OverlayStripHeight / ScaleY));
             }
             else
             {
@@ -282,9 +285,9 @@ namespace LandaLix.Models
                     ResizeInnerField(PaintingField, StartFieldPosition, EndFieldPosition);
                     // Same relative values that UpdateFieldRelative computes.
                     PaintingField.LeftRel = (double)PaintingField.Field.X / Field.Width;
-                    PaintingField.TopRel = PaintingField.Field.Y / (Field.Height - 24d / ScaleY);
+                    PaintingField.TopRel = PaintingField.Field.Y / (Field.Height - OverlayStripHeight / ScaleY);
                     PaintingField.WidthRel = (double)PaintingField.Field.Width / Field.Width;
-                    PaintingField.HeightRel = PaintingField.Field.Height / (Field.Height - 24d / ScaleY);
+                    PaintingField.HeightRel = PaintingField.Field.Height / (Field.Height - OverlayStripHeight / ScaleY);
                     // The new block goes on top with ZOrderIndex 4 and each other block drops one
                     // level, but never below 1.
                     foreach (var item in InnerFields)
@@ -329,12 +332,12 @@ namespace LandaLix.Models
         {
             if (IsSelected)
             {
-                byte[] closeCmd = OwnerWall.GetLinearOutputCommandForChildField(field as SimpleFieldModel, InnerFields.ToList(), InnerFields.Count);
+                byte[] outputCmd = OwnerWall.GetLinearOutputCommandForChildField(field as SimpleFieldModel, InnerFields.ToList(), InnerFields.Count);
                 if (OwnerWall.SendCommandToComHandler != null)
-                    OwnerWall.SendCommandToComHandler(closeCmd);
+                    OwnerWall.SendCommandToComHandler(outputCmd);
                 if (OwnerWall.SendCommandToNetHandler != null)
                 {
-                    OwnerWall.SendCommandToNetHandler(closeCmd);
+                    OwnerWall.SendCommandToNetHandler(outputCmd);
                     Thread.Sleep(Configurator.ConfigurationData.NetDelay);
                 }
                 byte[] switchCmd = OwnerWall.GetLinearSwitchCommandForOverlayField(field as SimpleFieldModel, field.VideoInputIndex);

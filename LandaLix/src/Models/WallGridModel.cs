@@ -16,9 +16,6 @@ namespace LandaLix.Models
     /// </summary>
     public class WallGridModel : BaseViewModel
     {
-        // height in view pixels of the strip on top of an overlay output
-        private const double OverlayStripHeight = 24d;
-
         private double viewWidth;
         private double viewHeight;
         private double areaWidth;
@@ -274,7 +271,7 @@ namespace LandaLix.Models
             if (overlay != null)
             {
                 SimpleFieldModel block = overlay.InnerFields
-                    .Where(item => IsInside(viewPosition, overlay.Left + item.Left, overlay.Top + OverlayStripHeight + item.Top, item.Width, item.Height))
+                    .Where(item => IsInside(viewPosition, overlay.Left + item.Left, overlay.Top + OverlayFieldModel.OverlayStripHeight + item.Top, item.Width, item.Height))
                     .OrderBy(item => item.ZOrderIndex).LastOrDefault();
                 if (block != null)
                 {
@@ -470,7 +467,7 @@ namespace LandaLix.Models
         {
             FieldModel overlay = Outputs.First(item => item is OverlayFieldModel && (item as OverlayFieldModel).InnerFields.Contains(child));
             int width = overlay.Field.Width;
-            double height = overlay.Field.Height - OverlayStripHeight / overlay.ScaleY;
+            double height = overlay.Field.Height - OverlayFieldModel.OverlayStripHeight / overlay.ScaleY;
             List<byte> command = new List<byte> { 0x04, (byte)CBDCardIndex, (byte)count, Convert.ToByte(child.Id) };
             AddNumbers(command,
                 child.Field.X * OverlayFieldModel.FixedHorizontalResolution / width,
